@@ -1,0 +1,12 @@
+namespace Obtarix.Reaper;
+
+public class PVPninjaBattleData
+{
+    public static PVPninjaBattleData Instance = new PVPninjaBattleData();
+
+
+    public void Reset()
+    {
+        Instance = new PVPninjaBattleData();
+    }
+}
