@@ -676,6 +676,7 @@ namespace OBTARIX
                     //每个点向下计数
                     hv_StartRow = hv_ColIn1.TupleSelect(hv_i);
                     hv_StartCol = hv_RowIn1.TupleSelect(hv_i);
+                    hv_DistCell2 = 0;
                     HTuple end_val22 = hv_Number - 2;
                     HTuple step_val22 = 1;
                     // j runs over neighbouring pairs (j, j+1), and each pair defines a line. The
