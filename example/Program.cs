@@ -1,4 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Numerics;
+using CombatRoutine;
+using CombatRoutine.View.MeleePos;
+using Common;
+using Common.Define;
+using ImGuiNET;
+using Obtarix.PVPninja;
+using Obtarix.Reaper;
 using System.Runtime.InteropServices;
 using csLTDMC;
 using HalconDotNet;
@@ -30,3 +41,50 @@ bhs.FitLine1(image, out HObject line, out _, 10.0, 55.0, 190.0, 55.0, 20, 35, 2,
     out HTuple rows, out HTuple cols);
 HOperatorSet.GetContourXld(line, out HTuple lineRows, out HTuple lineCols);
 Console.WriteLine($"{rows.Length} edge points; line from ({lineRows[0].D:F1}, {lineCols[0].D:F1}) to ({lineRows[1].D:F1}, {lineCols[1].D:F1})");
+
+// The host's part for the two rotations: build each entry in a settings folder, set a small game
+// state, and run a few steps: a sequence that may start, else the first resolver that may.
+var settingFolder = Path.Combine(Path.GetTempPath(), "obtarix-example-settings");
+var target = new Character { Name = "Dummy", IsEnemy = true, Position = new Vector3(0, 0, 2), CurrentHp = 40, MaxHp = 100 };
+GameState.Current.Me.Target = target;
+GameState.Current.Units.Add(target);
+
+var reaper = new RPRRotationEntry().Build(settingFolder);
+var ninja = new PVPninjaRotationEntry().Build(settingFolder);
+GameState.Current.Me.Auras.Add(new Aura(3196, 10000, true));
+foreach (var (name, rotation) in new[] { ("Reaper", reaper), ("PVP ninja", ninja) })
+{
+    for (int step = 0; step < 3; step++)
+    {
+        var slots = new List<Slot>();
+        var sequence = rotation.Sequences.FirstOrDefault(s => s.StartCheck() >= 0);
+        var resolver = rotation.Resolvers.FirstOrDefault(r => r.Check() >= 0);
+        foreach (var build in sequence?.Sequence ?? (resolver == null ? new List<Action<Slot>>() : new List<Action<Slot>> { resolver.Build }))
+        {
+            var slot = new Slot();
+            build(slot);
+            slots.Add(slot);
+        }
+        Console.WriteLine($"{name} step {step}: " + string.Join(" | ", slots.Select(s => string.Join(", ",
+            s.Actions.Select(a => a.Spell.IsPotion ? "potion" : $"{a.Spell.Id}{(a.Wait == SlotAction.WaitType.Checktime ? " (wait)" : "")}")))));
+        // The game: what was cast goes on cooldown, and the first spell becomes the last combo spell.
+        foreach (var action in slots.SelectMany(s => s.Actions)) GameState.Current.CooldownMs[action.Spell.Id] = 2500;
+        if (slots.Count > 0 && slots[0].Actions.Count > 0) GameState.Current.LastComboSpell = slots[0].Actions[0].Spell.Id;
+    }
+}
+
+// The event handler, then the settings view and the overlay in one headless ImGui frame.
+GameState.Current.Me.Auras.AddRange(new[] { new Aura(2587, 10000, true), new Aura(2589, 10000, true) });
+GameState.Current.GcdCooldown = 1250;
+reaper.EventHandler.OnBattleUpdate(0);
+Console.WriteLine($"positional hint: {MeleePosHelper.Shown} at {MeleePosHelper.Percent}%");
+
+ImGui.CreateContext();
+var io = ImGui.GetIO();
+io.DisplaySize = new Vector2(800, 600);
+io.Fonts.GetTexDataAsRGBA32(out IntPtr _, out int _, out int _);
+ImGui.NewFrame();
+reaper.SettingView.Draw();
+reaper.Overlay();
+ImGui.Render();
+Console.WriteLine($"drew {reaper.SettingView.Name} settings and overlay: {ImGui.GetDrawData().TotalVtxCount} vertices");

@@ -1,4 +1,3 @@
-using ECommons.SplatoonAPI;
 using CombatRoutine.View;
 using Common.Language;
 using ImGuiNET;

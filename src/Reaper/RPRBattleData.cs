@@ -1,10 +1,6 @@
 using CombatRoutine;
-using CombatRoutine.View.JobView;
-using CombatRoutine.View.JobView.RPR;
 using Common;
 using Common.Language;
-using ECommons.EzSharedDataManager;
-using ECommons.MathHelpers;
 
 namespace Obtarix.Reaper;
 

@@ -1,6 +1,4 @@
 using System.IO;
-using ECommons.EzSharedDataManager;
-using ECommons.MathHelpers;
 using ImGuiNET;
 using Common.Helper;
 using System;

@@ -4,9 +4,7 @@ using Common;
 using Common.Define;
 using ImGuiNET;
 using Common.Helper;
-using CombatRoutine.ClassJobOption;
 using CombatRoutine.Setting;
-using ECommons.EzSharedDataManager;
 
 namespace Obtarix.Reaper;
 

@@ -1,10 +1,7 @@
 using CombatRoutine;
-using CombatRoutine.View.JobView;
 using Common;
 using Common.Define;
 using Common.Language;
-using ECommons.EzSharedDataManager;
-using ECommons.MathHelpers;
 using Obtarix;
 using YoyokityPVP.PVPApi.Target;
 

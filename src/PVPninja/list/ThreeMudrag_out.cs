@@ -4,8 +4,6 @@ using CombatRoutine;
 using Common;
 using Common.Define;
 using Common.Language;
-using ECommons.EzSharedDataManager;
-using ECommons.MathHelpers;
 using Obtarix;
 using YoyokityPVP.PVPApi.Target;
 

@@ -4,8 +4,6 @@ using CombatRoutine.View;
 using Common;
 using Common.Define;
 using Common.Language;
-using ECommons.EzSharedDataManager;
-using ECommons.MathHelpers;
 using YoyokityPVP.PVPApi.Target;
 
 namespace Obtarix.Reaper.GCD;
