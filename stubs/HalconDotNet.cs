@@ -36,12 +36,6 @@ namespace HalconDotNet
         public string S => (string)V[0];
         public double[] DArr => V.Select(Convert.ToDouble).ToArray();
 
-        public override string ToString()
-        {
-            var items = V.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture));
-            return Length == 1 ? items.First() : "[" + string.Join(",", items) + "]";
-        }
-
         static HTuple Op(HTuple a, HTuple b, Func<long, long, long> onLong, Func<double, double, double> onDouble)
         {
             if (a.Length != b.Length && a.Length != 1 && b.Length != 1)
