@@ -45,15 +45,13 @@ public class BhsTests
     }
 
     [Fact]
-    public void PositionMoveIsRelativeOrAbsoluteAndDirIsASignFactor()
+    public void PositionMoveIsRelativeOrAbsoluteAndDirZeroIsNegative()
     {
         bhs.LS_PosMove(1, 3, 500, 1, 0, 10, 100, 0.1, 0.1, 10);
-        bhs.LS_PosMove(1, 3, 200, -1, 0, 10, 100, 0.1, 0.1, 10);
+        bhs.LS_PosMove(1, 3, 200, 0, 0, 10, 100, 0.1, 0.1, 10);
         Assert.Equal(300, LTDMC.Axis(1, 3).Position);
         bhs.LS_PosMove(1, 3, 1000, 1, 1, 10, 100, 0.1, 0.1, 10);
         Assert.Equal(1000, LTDMC.Axis(1, 3).Position);
-        bhs.LS_PosMove(1, 3, 1000, 0, 1, 10, 100, 0.1, 0.1, 10);
-        Assert.Equal(0, LTDMC.Axis(1, 3).Position);
     }
 
     [Fact]

@@ -146,9 +146,8 @@ namespace OBTARIX
         public void LS_PosMove(ushort CardNo, ushort Axis, int Position, int Dir, ushort Posi_Mode,
             double StartSpeed, double MoveSpeed, double AccTime, double DecTime, double StopSpeed)
         {
-            // Dir multiplies the distance, so it acts as a sign factor. A value of 0 gives a
-            // target of 0 and 1 keeps Position unchanged.
-            int PositionDir = Position * Dir;
+            // Dir 0 negates the distance and 1 keeps Position unchanged.
+            int PositionDir = Dir == 0 ? -Position : Position * Dir;
             LTDMC.dmc_set_s_profile(CardNo, Axis, 0, 0.01);//运动缓冲系数  越大运动越平缓
             LTDMC.dmc_set_profile(CardNo, Axis, StartSpeed, MoveSpeed, AccTime, DecTime, StopSpeed);
             // In relative mode the target is an offset from the current position. In absolute mode
