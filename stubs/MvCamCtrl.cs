@@ -56,7 +56,6 @@ namespace MvCamCtrl.NET
             public uint nSrcDataLen;
             public MvGvspPixelType enDstPixelType;
             public IntPtr pDstBuffer;
-            public uint nDstLen;
             public uint nDstBufferSize;
         }
 
@@ -77,7 +76,7 @@ namespace MvCamCtrl.NET
                 _ => 0,
             };
             if (srcChannels == 0 || dstChannels == 0) return MV_E_SUPPORT;
-            if (p.pSrcData == IntPtr.Zero || p.pDstBuffer == IntPtr.Zero || p.nSrcDataLen < n * srcChannels || p.nDstBufferSize < n * dstChannels)
+            if (p.nSrcDataLen < n * srcChannels || p.nDstBufferSize < n * dstChannels)
                 return MV_E_PARAMETER;
 
             var src = new byte[n * srcChannels];
@@ -104,7 +103,6 @@ namespace MvCamCtrl.NET
                 }
             }
             Marshal.Copy(dst, 0, p.pDstBuffer, dst.Length);
-            p.nDstLen = (uint)dst.Length;
             return MV_OK;
         }
     }

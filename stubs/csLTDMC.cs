@@ -6,7 +6,6 @@ namespace csLTDMC
 {
     public class AxisState
     {
-        public ushort SMode;
         public double SFactor;
         public double StartSpeed, MaxSpeed, AccTime, DecTime, StopSpeed;
         public long Position;
@@ -29,9 +28,7 @@ namespace csLTDMC
 
         public static short dmc_set_s_profile(ushort CardNo, ushort axis, ushort s_mode, double s_para)
         {
-            var a = Axis(CardNo, axis);
-            a.SMode = s_mode;
-            a.SFactor = s_para;
+            Axis(CardNo, axis).SFactor = s_para;
             return 0;
         }
 
