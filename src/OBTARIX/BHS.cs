@@ -12,59 +12,43 @@ namespace OBTARIX
         {
             // Pulses = mm * pulses per revolution / lead, rounded. Math.Round uses banker's
             // rounding by default. For example, 10 mm * 13760 / 176 = 781.8, which gives 782.
-            int a = 0;
-            a = (int)(Math.Round(X * YQM / DC, 0));
-            return a;
+            return (int)Math.Round(X * YQM / DC, 0);
         }
         public int YMC(double Y, int YQM, double DC)
         {
-            int a = 0;
             // Y, Z and A are negated while X is not, so these axes count pulses in the opposite
             // sense to the mechanical value. For example, 1 mm * 20000 / 5 gives -4000.
-            a = -(int)(Math.Round(Y * YQM / DC, 0));
-            return a;
+            return -(int)Math.Round(Y * YQM / DC, 0);
         }
         public int ZMC(double Z, int YQM, double DC)
         {
-            int a = 0;
-            a = -(int)(Math.Round(Z * YQM / DC, 0));
-            return a;
+            return -(int)Math.Round(Z * YQM / DC, 0);
         }
         public int AMC(double A, int YQM, double DC)
         {
-            int a = 0;
             // For the A axis in degrees, 1 degree * 288000 / 360 = 800, which gives -800.
-            a = -(int)(Math.Round(A * YQM / DC, 0));
-            return a;
+            return -(int)Math.Round(A * YQM / DC, 0);
         }
         //机械-脉冲转换公式
         public double X(long XMC, int YQM, double DC)
         {
-            double a = 0;
             // This is the inverse of XMC. A long pulse count is accepted so that values read back
             // from the card fit. For example, 782 * 176 / 13760 is about 10.0 mm.
-            a = (DC * XMC) / YQM;
-            return a;
+            return (DC * XMC) / YQM;
         }
         public double Y(long YMC, int YQM, double DC)
         {
-            double a = 0;
             // The sign flip here undoes the one in YMC, so a round trip returns the original sign.
-            a = -(DC * YMC) / YQM;
-            return a;
+            return -(DC * YMC) / YQM;
 
         }
         public double Z(long ZMC, int YQM, double DC)
         {
-            double a = 0;
-            a = -(DC * ZMC) / YQM;
-            return a;
+            return -(DC * ZMC) / YQM;
         }
         public double A(long AMC, int YQM, double DC)
         {
-            double a = 0;
-            a = -(DC * AMC) / YQM;
-            return a;
+            return -(DC * AMC) / YQM;
         }
         /// <summary>
         /// These are pulses per motor revolution and the travel per revolution. The matching pairs
@@ -163,8 +147,7 @@ namespace OBTARIX
         /// <returns></returns>
         public uint LS_GetAxisStatus(ushort CardNo, ushort Axis)
         {
-            uint axisStatus = LTDMC.dmc_axis_io_status(CardNo, Axis);
-            return axisStatus;
+            return LTDMC.dmc_axis_io_status(CardNo, Axis);
         }
 
         //是否能判断出格式
