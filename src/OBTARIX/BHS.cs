@@ -253,7 +253,6 @@ namespace OBTARIX
             {
                 return MyCamera.MV_E_PARAMETER;
             }
-            int nRet = MyCamera.MV_OK;
             // obj must be a MyCamera instance. The conversion runs through that device's handle.
             MyCamera device = obj as MyCamera;
             MyCamera.MV_PIXEL_CONVERT_PARAM stConvertParam = new MyCamera.MV_PIXEL_CONVERT_PARAM();
@@ -273,15 +272,13 @@ namespace OBTARIX
             // 12 >> 3 = 460800 bytes. The Int64 cast keeps the product from overflowing before the
             // shift.
             stConvertParam.nSrcDataLen = (uint)((stConvertParam.nWidth * stConvertParam.nHeight * (Int64)((uint)nPixelType >> 16 & 0x00ff)) >> 3);
-            stConvertParam.nDstBufferSize = (uint)(stConvertParam.nWidth * stConvertParam.nHeight * 24 >> 3); // ch:目标数据大小 | en:Destination data size
             stConvertParam.pDstBuffer = pDst;                                                // ch:输出数据缓存 | en:Output data buffer
             stConvertParam.enDstPixelType = MyCamera.MvGvspPixelType.PixelType_Gvsp_RGB8_Packed;        // ch:目标像素格式 | en:Destination pixel format
-            // This later assignment replaces the 24-bit size above, so the reported destination
-            // size is width * height * 3. At 640 x 480 that is 921600 bytes, and pDst must hold at
-            // least that much.
+            // ch:目标数据大小 | en:Destination data size, width * height * 3. At 640 x 480 that is
+            // 921600 bytes, and pDst must hold at least that much.
             stConvertParam.nDstBufferSize = (uint)(stConvertParam.nWidth * stConvertParam.nHeight * 3);
 
-            nRet = device.MV_CC_ConvertPixelType_NET(ref stConvertParam);
+            int nRet = device.MV_CC_ConvertPixelType_NET(ref stConvertParam);
             if (MyCamera.MV_OK != nRet)
             {
                 return -1;
@@ -296,7 +293,6 @@ namespace OBTARIX
             {
                 return MyCamera.MV_E_PARAMETER;
             }
-            int nRet = MyCamera.MV_OK;
             MyCamera device = obj as MyCamera;
             MyCamera.MV_PIXEL_CONVERT_PARAM stConvertParam = new MyCamera.MV_PIXEL_CONVERT_PARAM();
             stConvertParam.pSrcData = pInData;
@@ -318,7 +314,7 @@ namespace OBTARIX
             // Mono8, so the caller's output buffer must be at least that large.
             stConvertParam.nDstBufferSize = (uint)(stConvertParam.nWidth * stConvertParam.nHeight * 3);
 
-            nRet = device.MV_CC_ConvertPixelType_NET(ref stConvertParam);
+            int nRet = device.MV_CC_ConvertPixelType_NET(ref stConvertParam);
             if (MyCamera.MV_OK != nRet)
             {
                 return -1;
