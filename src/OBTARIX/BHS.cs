@@ -617,31 +617,29 @@ namespace OBTARIX
 
             HTuple hv_RowIn1 = new HTuple(), hv_ColIn1 = new HTuple();
             HTuple hv_Number = new HTuple();
-            HTuple hv_DistCell1 = new HTuple(), hv_DistCell2 = new HTuple();
-            HTuple hv_NCount = new HTuple(), hv_i = new HTuple(), hv_StartRow = new HTuple();
-            HTuple hv_StartCol = new HTuple(), hv_j = new HTuple();
-            HTuple hv_ArrayRow = new HTuple(), hv_ArrayCol = new HTuple();
-            HTuple hv_StartRow2 = new HTuple(), hv_StartCol2 = new HTuple();
+            HTuple hv_RowKept = new HTuple(), hv_Votes = new HTuple();
+            HTuple hv_ColKept = new HTuple(), hv_i = new HTuple(), hv_PointRow = new HTuple();
+            HTuple hv_PointCol = new HTuple(), hv_j = new HTuple();
+            HTuple hv_LineRow1 = new HTuple(), hv_LineCol1 = new HTuple();
+            HTuple hv_LineRow2 = new HTuple(), hv_LineCol2 = new HTuple();
             HTuple hv_Dist = new HTuple();
 
             // Initialize local and output iconic variables 
             HOperatorSet.GenEmptyObj(out ho_ContourCross);
 
 
-            // Row and column are swapped into the working copies and then swapped back again when
-            // read below, so StartRow, ArrayRow and the output rows still come from RowIn.
-            hv_RowIn1 = hv_ColIn.Clone();
-            hv_ColIn1 = hv_RowIn.Clone();
+            hv_ColIn1 = hv_ColIn.Clone();
+            hv_RowIn1 = hv_RowIn.Clone();
 
             //总行数
-            HOperatorSet.TupleLength(hv_ColIn1, out hv_Number);
+            HOperatorSet.TupleLength(hv_RowIn1, out hv_Number);
 
             ho_ContourCross.Dispose();
             HOperatorSet.GenEmptyObj(out ho_ContourCross);
 
-            hv_DistCell1 = new HTuple();
-            hv_DistCell2 = 0;
-            hv_NCount = new HTuple();
+            hv_RowKept = new HTuple();
+            hv_Votes = 0;
+            hv_ColKept = new HTuple();
             hv_RowOut = new HTuple();
             hv_ColOut = new HTuple();
             // With fewer than three points nothing is tested and both outputs stay empty.
@@ -652,9 +650,9 @@ namespace OBTARIX
                 for (hv_i = 0; hv_i.Continue(end_val20, step_val20); hv_i = hv_i.TupleAdd(step_val20))
                 {
                     //每个点向下计数
-                    hv_StartRow = hv_ColIn1.TupleSelect(hv_i);
-                    hv_StartCol = hv_RowIn1.TupleSelect(hv_i);
-                    hv_DistCell2 = 0;
+                    hv_PointRow = hv_RowIn1.TupleSelect(hv_i);
+                    hv_PointCol = hv_ColIn1.TupleSelect(hv_i);
+                    hv_Votes = 0;
                     HTuple end_val22 = hv_Number - 2;
                     HTuple step_val22 = 1;
                     // j runs over neighbouring pairs (j, j+1), and each pair defines a line. The
@@ -663,32 +661,32 @@ namespace OBTARIX
                     for (hv_j = 0; hv_j.Continue(end_val22, step_val22); hv_j = hv_j.TupleAdd(step_val22))
                     {
                         //hv_j出到结束坐标的所有点
-                        hv_ArrayRow = hv_ColIn1.TupleSelect(hv_j);
-                        hv_ArrayCol = hv_RowIn1.TupleSelect(hv_j);
-                        hv_StartRow2 = hv_ColIn1.TupleSelect(hv_j + 1);
-                        hv_StartCol2 = hv_RowIn1.TupleSelect(hv_j + 1);
-                        HOperatorSet.DistancePl(hv_StartRow, hv_StartCol, hv_ArrayRow, hv_ArrayCol,
-                            hv_StartRow2, hv_StartCol2, out hv_Dist);
+                        hv_LineRow1 = hv_RowIn1.TupleSelect(hv_j);
+                        hv_LineCol1 = hv_ColIn1.TupleSelect(hv_j);
+                        hv_LineRow2 = hv_RowIn1.TupleSelect(hv_j + 1);
+                        hv_LineCol2 = hv_ColIn1.TupleSelect(hv_j + 1);
+                        HOperatorSet.DistancePl(hv_PointRow, hv_PointCol, hv_LineRow1, hv_LineCol1,
+                            hv_LineRow2, hv_LineCol2, out hv_Dist);
                         if ((int)(new HTuple(hv_Dist.TupleLessEqual(hv_DistTHres))) != 0)
                         {
-                            hv_DistCell2 = hv_DistCell2 + 1;//下一个符合条件的点
+                            hv_Votes = hv_Votes + 1;//下一个符合条件的点
                         }
 
                     }
                     // A point is kept once the vote count reaches 10. Kept points are prepended,
                     // so the output order is the reverse of the input order.
-                    if ((int)(new HTuple(hv_DistCell2.TupleGreaterEqual(10))) != 0)
+                    if ((int)(new HTuple(hv_Votes.TupleGreaterEqual(10))) != 0)
                     {
-                        hv_DistCell1 = hv_StartRow.TupleConcat(hv_DistCell1);
-                        hv_NCount = hv_StartCol.TupleConcat(hv_NCount);
+                        hv_RowKept = hv_PointRow.TupleConcat(hv_RowKept);
+                        hv_ColKept = hv_PointCol.TupleConcat(hv_ColKept);
 
                     }
 
                 }
             }
 
-            hv_RowOut = hv_DistCell1.Clone();
-            hv_ColOut = hv_NCount.Clone();
+            hv_RowOut = hv_RowKept.Clone();
+            hv_ColOut = hv_ColKept.Clone();
             ho_ContourCross.Dispose();
 
             return;
