@@ -390,7 +390,7 @@ namespace OBTARIX
             // Local iconic variables 
 
             HObject ho_LineXLD = null, ho_ContourCross = null, ho_ContourRectangle = null;
-            HObject ho_Circle, ho_ImageReduced1;
+            HObject ho_Crosses, ho_PointContour;
 
             // Local control variables 
 
@@ -398,7 +398,7 @@ namespace OBTARIX
             HTuple hv_Area = new HTuple(), hv_iAngle = new HTuple();
             HTuple hv_NewLineAngle = new HTuple(), hv_oAngle2 = new HTuple();
             HTuple hv_iCrossRow = new HTuple(), hv_iCrossCol = new HTuple();
-            HTuple hv_RectangleXY = new HTuple(), hv_Index = new HTuple();
+            HTuple hv_MeasureHandle = new HTuple(), hv_Index = new HTuple();
             HTuple hv_Direc = new HTuple(), hv_Sel = new HTuple();
             HTuple hv_RowPoint = new HTuple(), hv_ColPoint = new HTuple();
             HTuple hv_iRowPoint = new HTuple();
@@ -418,8 +418,8 @@ namespace OBTARIX
             HOperatorSet.GenEmptyObj(out ho_LineXLD);
             HOperatorSet.GenEmptyObj(out ho_ContourCross);
             HOperatorSet.GenEmptyObj(out ho_ContourRectangle);
-            HOperatorSet.GenEmptyObj(out ho_ImageReduced1);
-            HOperatorSet.GenEmptyObj(out ho_Circle);
+            HOperatorSet.GenEmptyObj(out ho_PointContour);
+            HOperatorSet.GenEmptyObj(out ho_Crosses);
             hv_RowOut = new HTuple();
             hv_ColOut = new HTuple();
             // The margin draw mode is set only when an HDevelop window is open. Without a window
@@ -468,7 +468,7 @@ namespace OBTARIX
                 }
                 //*卡尺检测矩形  计算矩形的角度
                 HOperatorSet.GenMeasureRectangle2(hv_iCrossRow, hv_iCrossCol, hv_iAngle, hv_dHeight,
-                    hv_dWidth, hv_Width, hv_Height, "nearest_neighbor", out hv_RectangleXY);
+                    hv_dWidth, hv_Width, hv_Height, "nearest_neighbor", out hv_MeasureHandle);
                 ho_ContourRectangle.Dispose();
                 HOperatorSet.GenRectangle2ContourXld(out ho_ContourRectangle, hv_iCrossRow,
                     hv_iCrossCol, hv_iAngle, hv_dHeight, hv_dWidth);
@@ -500,11 +500,11 @@ namespace OBTARIX
                     hv_Sel = "last";
                 }
                 //卡尺工具
-                HOperatorSet.MeasurePos(ho_Image, hv_RectangleXY, hv_dSigma, hv_iThr, hv_Direc,
+                HOperatorSet.MeasurePos(ho_Image, hv_MeasureHandle, hv_dSigma, hv_iThr, hv_Direc,
                     hv_Sel, out hv_RowPoint, out hv_ColPoint, out hv_Amp, out hv_Dis);
                 // The measure handle is created anew for every caliper, so it is closed here
                 // before the next iteration.
-                HOperatorSet.CloseMeasure(hv_RectangleXY);
+                HOperatorSet.CloseMeasure(hv_MeasureHandle);
                 //*从检测出来的点中选择最大直线的点
                 hv_iColPoint = 0;
                 hv_iRowPoint = 0;
@@ -545,8 +545,8 @@ namespace OBTARIX
                 ho_LineXLD.Dispose();
                 ho_ContourCross.Dispose();
                 ho_ContourRectangle.Dispose();
-                ho_Circle.Dispose();
-                ho_ImageReduced1.Dispose();
+                ho_Crosses.Dispose();
+                ho_PointContour.Dispose();
             }
             else
             {
@@ -557,12 +557,12 @@ namespace OBTARIX
                 //* *最小二乘法拟合出直线
                 if ((int)(new HTuple((new HTuple(hv_RowOut.TupleLength())).TupleGreater(hv_iActivePoints))) != 0)
                 {
-                    ho_ImageReduced1.Dispose();
-                    HOperatorSet.GenContourPolygonXld(out ho_ImageReduced1, hv_RowOut, hv_ColOut);
+                    ho_PointContour.Dispose();
+                    HOperatorSet.GenContourPolygonXld(out ho_PointContour, hv_RowOut, hv_ColOut);
                     // iActivePoints is passed as the maximum number of points used. The other
                     // arguments mean no clipped end points, 5 iterations, and a clipping factor of
                     // 2.
-                    HOperatorSet.FitLineContourXld(ho_ImageReduced1, "gauss", hv_iActivePoints,
+                    HOperatorSet.FitLineContourXld(ho_PointContour, "gauss", hv_iActivePoints,
                         0, 5, 2, out hv_RowBegin, out hv_ColBegin, out hv_RowEnd, out hv_ColEnd, out hv_Nr,
                         out hv_Nc, out hv_Dist);
                     ho_m_LineXLD.Dispose();
@@ -576,10 +576,10 @@ namespace OBTARIX
                         ho_m_DisObj = ExpTmpOutVar_0;
                     }
                 }
-                ho_Circle.Dispose();
+                ho_Crosses.Dispose();
                 // Crosses are drawn at every caliper point, including points rejected by the
                 // filter. The size is 20 pixels and the angle 0.79 rad, about 45 degrees.
-                HOperatorSet.GenCrossContourXld(out ho_Circle, hv_m_iRowPoint, hv_m_iColPoint,
+                HOperatorSet.GenCrossContourXld(out ho_Crosses, hv_m_iRowPoint, hv_m_iColPoint,
                     20, 0.79);
                 {
                     HObject ExpTmpOutVar_0;
@@ -589,15 +589,15 @@ namespace OBTARIX
                 }
                 {
                     HObject ExpTmpOutVar_0;
-                    HOperatorSet.ConcatObj(ho_m_DisObj, ho_Circle, out ExpTmpOutVar_0);
+                    HOperatorSet.ConcatObj(ho_m_DisObj, ho_Crosses, out ExpTmpOutVar_0);
                     ho_m_DisObj.Dispose();
                     ho_m_DisObj = ExpTmpOutVar_0;
                 }
                 ho_LineXLD.Dispose();
                 ho_ContourCross.Dispose();
                 ho_ContourRectangle.Dispose();
-                ho_Circle.Dispose();
-                ho_ImageReduced1.Dispose();
+                ho_Crosses.Dispose();
+                ho_PointContour.Dispose();
             }
 
             return;
