@@ -11,9 +11,9 @@ internal class baseGCD : CombatRoutine.ISlotResolver
 {
     private Spell GetSpell()
     {
-        var res = Core.Get<IMemApiSpell>();
-        if (res.GetLastComboSpellId() == 29500u) return SpellHelper.GetSpell(29501u);
-        if (res.GetLastComboSpellId() == 29501u) return SpellHelper.GetSpell(29502u);
+        var spells = Core.Get<IMemApiSpell>();
+        if (spells.GetLastComboSpellId() == 29500u) return SpellHelper.GetSpell(29501u);
+        if (spells.GetLastComboSpellId() == 29501u) return SpellHelper.GetSpell(29502u);
         return SpellHelper.GetSpell(29500u);
     }
 
